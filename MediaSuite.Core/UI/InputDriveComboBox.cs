@@ -88,7 +88,15 @@ namespace MediaSuite.Core.UI
         public void Refresh()
         {
             ItemsSource = DriveInfo.GetDrives().Where(drive => drive.DriveType == DriveType.CDRom).Select(drive => new InputDrive(drive)).ToList();
-            SelectedIndex = Items.Count > 0 ? 0 : -1;
+            if (Items.Count > 0)
+            {
+                SelectedIndex = 0;
+            }
+            else
+            {
+                // no drive: tell the window, as a selection of nothing
+                RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent, new object[0], new object[0]));
+            }
         }
 
         private void InputDriveComboBox_Loaded(object sender, RoutedEventArgs e)

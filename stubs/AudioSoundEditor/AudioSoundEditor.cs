@@ -218,7 +218,8 @@ namespace AudioSoundEditor
         #region Export
         /// <summary>
         /// Exports a range of the sound (-1 as its end: to the end of the sound) in the format of
-        /// EncodeFormats, off the calling thread; SoundExportDone follows on the calling thread
+        /// EncodeFormats, off the calling thread; SoundExportDone follows on the calling thread.
+        /// nReserved is 0.
         /// </summary>
         public void ExportToFile(int nSampleRate, int nChannels, int nReserved, int nBeginMs, int nEndMs, string strOutputPath)
         {
