@@ -307,7 +307,7 @@ namespace AudioSoundEditor
                     for (int i = 0; i < read; i++)
                     {
                         // 8 bit WAV samples are unsigned
-                        long value = (long)(Math.Max(-1.0f, Math.Min(1.0f, buffer[i])) * fullScale) + (bits == 8 ? 128 : 0);
+                        long value = (long)(Math.Max(-1.0, Math.Min(1.0, buffer[i])) * fullScale) + (bits == 8 ? 128 : 0);
                         for (int b = 0; b < bytesPerSample; b++)
                         {
                             bytes[i * bytesPerSample + b] = (byte)(value >> (8 * b));
