@@ -147,14 +147,14 @@ namespace RingFactory
                 if (c.AllowMMS && m_AttachToText.IsChecked.GetValueOrDefault(false) == true)
                     to = string.Format("{0}@{1}", m_PhoneNumber.Text, c.MMSDomain);
 
-                // Ignore SSL Certificate errors...yes its not 'proper' but they dont seem to have a .xyz certificate
-                // and this does allow us to send...
+                // Accept only a mail server certificate that validates, so the credentials reach
+                // no other server
                 var oldCallback = ServicePointManager.ServerCertificateValidationCallback;
 
                 ServicePointManager.ServerCertificateValidationCallback =
                      delegate(object s, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
                     {
-                        return true;
+                        return sslPolicyErrors == SslPolicyErrors.None;
                     };
 
                 try
@@ -299,7 +299,7 @@ namespace RingFactory
 		        new CellCarrier("CenturyTel", "messaging.centurytel.net"),
 		        new CellCarrier("Cincinnati Bell Wireless", "gocbw.com"),
 		        new CellCarrier("Clearnet", "msg.clearnet.com"),
-		        new CellCarrier("Cleartalk Wireless", "number@sms.cleartalk.us"),
+		        new CellCarrier("Cleartalk Wireless", "sms.cleartalk.us"),
 		        new CellCarrier("Cook Paging", "cookmail.com"),
 		        new CellCarrier("Corr Wireless Communications", "corrwireless.net"),
 		        new CellCarrier("Cricket", "sms.mycricket.com", "mms.mycricket.com"),
