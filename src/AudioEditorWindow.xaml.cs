@@ -511,7 +511,7 @@ namespace RingFactory
 			m_AudioWaveform.AudioEditor.ExportToFile(
 				nSampleRate,
 				nChannels,
-				(int)0,
+				0,
 				nBeginSelectionInMs,
 				nEndSelectionInMs,
 				filerep);
