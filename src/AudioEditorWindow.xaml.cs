@@ -521,9 +521,9 @@ namespace RingFactory
 
 		private int GetComboBoxInt(ComboBox box)
 		{
-			ComboBoxItem i2 = box.SelectedItem as ComboBoxItem;
+			ComboBoxItem item = box.SelectedItem as ComboBoxItem;
 
-			string strRet = i2.Content.ToString();
+			string strRet = item.Content.ToString();
 			strRet = strRet.Replace(",", "");
 			return int.Parse(strRet);
 		}
