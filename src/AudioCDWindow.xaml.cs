@@ -8,8 +8,6 @@ using MediaSuite.Core;
 using MediaSuite.Audio;
 using System.Windows.Threading;
 
-//AudioCDWindow
-
 namespace RingFactory
 {
     /// <summary>
